@@ -1,0 +1,11 @@
+using Cirrious.MvvmCross.ViewModels;
+
+namespace Torronex.Mobile.Core.ViewModels
+{
+	public class ClearHistoryPresentationHint : MvxPresentationHint
+	{
+		public ClearHistoryPresentationHint()
+		{
+		}
+	}
+}

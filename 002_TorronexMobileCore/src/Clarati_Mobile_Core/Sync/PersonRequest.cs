@@ -1,0 +1,7 @@
+namespace Torronex.Mobile.Core.Sync
+{
+    public class PersonRequest : Request
+    {
+
+    }
+}

@@ -1,0 +1,258 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Linq;
+using BradaLix.API.Interfaces;
+using Cirrious.CrossCore;
+using Torronex.Mobile.Core.Sync;
+using Torronex.Mobile.Core.Model;
+using Torronex.API.Model;
+using Torronex.Mobile.Core.Services;
+using Torronex.API;
+
+namespace Torronex.Mobile.Core.Sync
+{
+	public class Synchroniser : ISynchcroniser
+	{
+		public const string apikey = "1234";
+
+
+		Task worker;
+		CancellationTokenSource cts;
+		bool exit = false;
+
+		readonly IRepository repo;
+
+		public Synchroniser(IRepository repository)
+		{
+			repo = repository;
+
+		}
+
+		void DoWork()
+		{
+			DateTime LastSync = DateTime.Now.AddSeconds(-29);
+			while (!exit)
+			{
+				try
+				{
+					if ((DateTime.Now - LastSync).TotalSeconds > 30)
+					{
+						var device = repo.Get<Setting>(x => x.Name == "DeviceId");
+						var url = repo.Get<Setting>(x => x.Name == "Url");
+
+						if (device != null && !string.IsNullOrEmpty(device.Value) && url != null && !string.IsNullOrEmpty(url.Value))
+						{
+							Torronex.API.Interface.Instance.Initialize(apikey, url.Value);
+
+							// Step 1 Upload the latest logs
+							UploadLogs(device, url);
+
+							// Step 2 Download the latest people
+							DownloadPeople(device, url,false);
+
+							// Step 3 Download supporting photos
+							DownloadPhotos(device,url);
+
+
+							if (OnUpdate != null)
+								OnUpdate ();
+						}
+
+						LastSync = DateTime.Now;
+					}
+				}
+				catch (Exception ex)
+				{
+				}
+			}
+		}
+
+        public void DownloadPeople(Setting deviceId, Setting Url, bool refresh = false)
+		{
+			var ImageService = Mvx.Resolve<IImageService>();
+
+			var people = Torronex.API.Interface.Instance.GetPeople(deviceId.Value,refresh);
+
+			if (people != null && people.Count>0)
+			{
+                foreach (var x in people)
+                {
+
+
+                    var PhotoPath = string.Empty;
+                    if (x.ImageData != null)
+                    {
+                        PhotoPath = ImageService.SavePhoto(x.ImageData);
+                    }
+
+                    var person = new Torronex.Mobile.Core.Model.Person() { Id = Convert.ToInt32(x.Id), Name = x.Name, Pin = x.PIN, PhotoPath = PhotoPath, ImageId = x.Photo };
+                    if (x.Status == PersonStatus.Visible)
+                    {
+                        var exist = repo.Get<Torronex.Mobile.Core.Model.Person>(person.Id);
+                        if (exist != null)
+                        {
+                            repo.Update(exist);
+                        }
+                        else
+                        {
+                            repo.Insert(person);
+                        }
+                    }
+                    else
+                    {
+                        var exist = repo.Get<Torronex.Mobile.Core.Model.Person>(person.Id);
+                        if (exist != null)
+                        {
+                            repo.Delete<Torronex.Mobile.Core.Model.Person>(exist.Id);
+                        }
+                    }
+
+                }
+
+
+			}
+
+		}
+
+
+		void DownloadPhotos (Setting deviceId, Setting Url)
+		{
+			// Grab supporting images
+			var ImageService = Mvx.Resolve<IImageService>();
+			try
+			{
+				using (var db = repo.CreateContext ())
+				{
+					var photos = repo.Query<Model.Person> (db).Where(x=>!string.IsNullOrEmpty(x.ImageId) && string.IsNullOrEmpty(x.PhotoPath)).Take(10);
+
+					foreach (var item in photos)
+					{
+						if (!string.IsNullOrEmpty(item.ImageId))
+						{
+							var data = Torronex.API.Interface.Instance.GetImage(deviceId.Value,item.ImageId);
+
+							if (data != null && data.Length > 0)
+							{
+								var imageId = ImageService.SavePhoto(data);
+
+								item.PhotoPath = imageId;
+
+								this.repo.Update<Torronex.Mobile.Core.Model.Person>(item);
+
+							}
+						}
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+
+			}
+		}
+
+		void UploadLogs(Setting deviceId, Setting Url)
+		{
+			Uri uri = new Uri (Url.Value + "addlog?format=json");
+
+
+
+			// Get logs not yet pushed
+
+			using (var db = repo.CreateContext ())
+			{
+				var logs = repo.Query<Model.LogEvent> (db).Where (x => !x.OnServer).Take(10).ToList ();
+
+				if (logs != null && logs.Count() > 0) {
+
+					foreach (var log in logs) 
+					{
+						if (!exit) 
+						{
+
+							try 
+							{
+								// get the photo 
+								byte[] photoback = null;
+
+								var service = Mvx.Resolve<IImageService> ();
+								if (service != null) 
+								{
+									photoback = service.GetPhoto(log.Photo);
+								}
+
+								var logitem = new Torronex.API.Model.LogEvent
+								{
+									EventType = log.EventCode,
+									EmployeeIdentifier = this.repo.Get<Torronex.Mobile.Core.Model.Person> (log.PersonId).Pin,
+									LogDateTime = log.LogDateTime,
+									GPS = log.GPS,
+									Image = photoback
+								};
+
+
+
+
+
+								if (Torronex.API.Interface.Instance.PutLog(deviceId.Value,logitem))
+								{
+									// mark as completed
+									log.OnServer = true;
+									repo.Update<Torronex.Mobile.Core.Model.LogEvent> (log);
+								}
+
+
+
+							} 
+							catch (Exception ex) {
+
+							}
+						}
+					}
+				}
+			}
+
+
+		}
+
+		#region ISynchcroniser implementation
+
+		public void Start ()
+		{
+			exit = false;
+
+			if (worker == null) 
+			{
+				cts = new CancellationTokenSource ();
+
+				worker = new Task (() => DoWork (), cts.Token);
+
+				worker.Start ();
+			}
+		}
+
+		public void Stop ()
+		{
+			exit = true;
+
+			if (cts != null)
+				cts.Cancel ();
+
+			if (worker != null) 
+			{
+				worker.Wait (100);
+
+				worker = null;
+			}
+		}
+
+		#endregion
+
+		#region ISynchcroniser implementation
+
+		public event UpdateEvent OnUpdate;
+
+		#endregion
+
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Torronex.Mobile.Core.Services
+{
+	public interface ILaunchUrlService
+	{
+		void Launch (Uri url);
+	}
+}

@@ -1,0 +1,17 @@
+namespace Torronex.Mobile.Core.Sync
+{
+    public enum DeviceType
+    {
+        Moblle,
+    }
+
+    public delegate void UpdateEvent();
+
+    public interface ISynchcroniser
+    {
+        void Start();
+        void Stop();
+
+        event UpdateEvent OnUpdate;
+    }
+}

@@ -1,0 +1,61 @@
+using Cirrious.MvvmCross.ViewModels;
+using System.Collections.Generic;
+using System;
+using Torronex.Mobile.Core.Model;
+
+namespace Torronex.Mobile.Core.ViewModels
+{
+	public class GrabPhotoViewModel : BaseViewModel
+	{
+		#region Methods
+
+		int Id;
+
+		public void Init(string PersonId)
+		{
+			// Grab the person Id
+			this.Id = Convert.ToInt32(PersonId);
+			if (ImageService.PhotosSupported  && ImageService.IsCameraAvailable)
+			{
+				ImageService.OnTookPhoto += ImageService_OnTookPhoto;
+				this.DoGrabPhoto();
+			}
+			else
+			{
+				this.NavitageToNext("None");
+			}
+		}
+
+		void ImageService_OnTookPhoto(string path)
+		{
+			ImageService.OnTookPhoto -= ImageService_OnTookPhoto;
+			this.NavitageToNext(path);
+		}
+
+		void DoGrabPhoto()
+		{
+			ImageService.TakePhoto();
+		}
+
+		private void NavitageToNext(string State)
+		{
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
+			parameters.Add("PersonId", Id.ToString());
+			parameters.Add("Photo", State);
+			this.ShowViewModel<InOutViewModel>(parameters);
+		}
+
+		#endregion
+		#region Action Properties
+		
+		public int Rotation
+		{
+			get
+			{
+				return int.Parse(DataStore.Get<Setting>(x => x.Name == "CameraRotation").Value);
+			}
+		}
+
+		#endregion
+	}
+}
