@@ -1,6 +1,5 @@
 using Torronex.Mobile.Core.Model;
 using Cirrious.MvvmCross.ViewModels;
-using Torronex.Mobile.Core.Extensions;
 
 namespace Torronex.Mobile.Core.ViewModels
 {

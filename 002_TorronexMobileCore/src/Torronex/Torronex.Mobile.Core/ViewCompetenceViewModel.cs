@@ -1,6 +1,5 @@
 using System;
 using Cirrious.MvvmCross.ViewModels;
-using BradaLix.API.Extensions;
 
 namespace Torronex.Mobile.Core.ViewModels
 {

@@ -5,7 +5,6 @@ using Cirrious.CrossCore;
 using Torronex.Mobile.Core.Sync;
 using Torronex.API.Model;
 using Torronex.Mobile.Core.Services;
-using Torronex.Mobile.Core.Services.Dirty;
 
 namespace Torronex.Mobile.Core.ViewModels
 {

@@ -9,7 +9,7 @@ using Cirrious.MvvmCross.ViewModels;
 using System.Collections.Generic;
 using BradaLix.API.Mobile.SQLite;
 using Cirrious.MvvmCross.Community.Plugins.Sqlite;
-using Clarati.API.Interface;
+using Torronex.API.Interface;
 
 namespace Torronex.Mobile.Core
 {

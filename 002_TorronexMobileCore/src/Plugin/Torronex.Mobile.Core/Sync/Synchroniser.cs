@@ -92,7 +92,7 @@ namespace Torronex.Mobile.Core.Sync
                         var exist = repo.Get<Torronex.Mobile.Core.Model.Person>(person.Id);
                         if (exist != null)
                         {
-                            repo.Update(exist);
+                            repo.Update(person);
                         }
                         else
                         {

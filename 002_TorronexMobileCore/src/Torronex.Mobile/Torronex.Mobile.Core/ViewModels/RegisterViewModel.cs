@@ -5,6 +5,7 @@ using Torronex.Mobile.Core.Model;
 using Cirrious.MvvmCross.ViewModels;
 using System.Threading.Tasks;
 using Torronex.Mobile.Core.Sync;
+using DeviceType = Torronex.API.Requests.DeviceType;
 
 namespace Torronex.Mobile.Core.ViewModels
 {

@@ -1,6 +1,4 @@
 using Cirrious.CrossCore;
-using Cirrious.CrossCore.Platform;
-using Cirrious.CrossCore.Plugins;
 
 namespace Torronex.Mobile.Core.Services
 {

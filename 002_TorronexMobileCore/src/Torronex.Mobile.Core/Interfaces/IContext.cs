@@ -1,0 +1,8 @@
+using System;
+
+namespace BradaLix.API.Interfaces
+{
+    public interface IContext : IDisposable
+    {
+    }
+}

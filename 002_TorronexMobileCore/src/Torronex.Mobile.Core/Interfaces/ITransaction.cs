@@ -1,0 +1,6 @@
+namespace BradaLix.API.Interfaces
+{
+    public interface ITransaction
+    {
+    }
+}
