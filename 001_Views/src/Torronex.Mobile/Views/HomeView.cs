@@ -5,7 +5,6 @@ namespace Torronex.Mobile.Droid.Views
 	using Android.Views;
 	using Android.Widget;
 
-	using Cirrious.MvvmCross.Binding.ExtensionMethods;
 	using Cirrious.MvvmCross.Droid.Views;
 
 	using Torronex.Mobile.Core.ViewModels;
