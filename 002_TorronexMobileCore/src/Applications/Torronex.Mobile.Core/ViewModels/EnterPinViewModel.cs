@@ -241,6 +241,7 @@ namespace Torronex.Mobile.Core.ViewModels
 			{
 				Synchcroniser.Stop();
 			}
+			NFC.OnReadTag -= NFC_OnReadTag;
 			if (Pin == "17290000000000")
 			{
 				// Show the Settings screen

@@ -240,7 +240,7 @@ namespace Torronex.Mobile.Core.Sync
 
 			if (worker != null) 
 			{
-				worker.Wait (100);
+				Task.WaitAny (new[] { worker }, 100);
 
 				worker = null;
 			}
