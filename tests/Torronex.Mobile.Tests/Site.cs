@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using SkiaSharp;
 
 namespace Torronex.Mobile.Tests
 {
@@ -16,8 +17,8 @@ namespace Torronex.Mobile.Tests
             File.WriteAllText(Path.Combine(Data, "accounts.json"), "[{\"Username\": \"boss\", \"Password\": \"secret\"}]");
             People("{\"Id\": \"1\", \"Name\": \"Ann\", \"PIN\": \"1234\", \"Photo\": \"ann.png\", \"Status\": \"Visible\"}",
                 "{\"Id\": \"2\", \"Name\": \"Bob\", \"PIN\": \"5678\", \"Photo\": \"bob.png\", \"Status\": \"Visible\"}");
-            Photo("ann.png", new byte[] { 1, 2, 3 });
-            Photo("bob.png", new byte[] { 4, 5, 6 });
+            Photo("ann.png", Picture(SKColors.Red, SKColors.Blue));
+            Photo("bob.png", Picture(SKColors.Green, SKColors.Green));
         }
 
         public string Data
@@ -33,6 +34,18 @@ namespace Torronex.Mobile.Tests
         public void Photo(string name, byte[] data)
         {
             File.WriteAllBytes(Path.Combine(Data, "photos", name), data);
+        }
+
+        /// <summary>A picture of 16x8 pixels: its left half in one colour, its right half in another.</summary>
+        public static byte[] Picture(SKColor left, SKColor right)
+        {
+            using (var bitmap = new SKBitmap(16, 8))
+            using (var canvas = new SKCanvas(bitmap))
+            {
+                canvas.Clear(right);
+                canvas.DrawRect(0, 0, 8, 8, new SKPaint { Color = left });
+                return SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            }
         }
 
         public string RegisterDevice()

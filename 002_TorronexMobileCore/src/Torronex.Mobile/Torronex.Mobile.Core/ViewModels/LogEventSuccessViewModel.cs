@@ -24,11 +24,6 @@ namespace Torronex.Mobile.Core.ViewModels
 
         public Person Person { get; private set; }
 
-        public string Name
-        {
-            get { return Person == null ? string.Empty : Person.Name; }
-        }
-
         public string Photo { get; private set; }
 
         public string Location { get; private set; }
