@@ -26,11 +26,34 @@ namespace Android.App
         public string[] Categories { get; set; }
     }
 
-    public static class Application
+    public class Application : Context
     {
+        private readonly List<IActivityLifecycleCallbacks> callbacks = new List<IActivityLifecycleCallbacks>();
+
+        public interface IActivityLifecycleCallbacks
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+            void OnActivityDestroyed(Activity activity);
+        }
+
         public static Context Context
         {
             get { return Phone.Current.Context; }
+        }
+
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
+        {
+            callbacks.Add(callback);
+        }
+
+        internal void Created(Activity activity)
+        {
+            callbacks.ForEach(c => c.OnActivityCreated(activity, null));
+        }
+
+        internal void Destroyed(Activity activity)
+        {
+            callbacks.ForEach(c => c.OnActivityDestroyed(activity));
         }
     }
 

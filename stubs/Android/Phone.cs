@@ -33,14 +33,14 @@ namespace Android
             FilesDir = Directory.CreateDirectory(filesDir).FullName;
             Cameras = hasCamera ? 1 : 0;
             Fingerprint = hasFingerprintReader ? new FingerprintManager() : null;
-            Context = new Context();
+            Context = new Application();
         }
 
         public readonly List<string> Log = new List<string>();
         public event Action<string> Output;
         public readonly List<Activity> Activities = new List<Activity>();
 
-        internal readonly Context Context;
+        internal readonly Application Context;
         internal readonly string FilesDir;
         internal readonly int Cameras;
         internal readonly FingerprintManager Fingerprint;
@@ -121,6 +121,7 @@ namespace Android
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             activity.Intent = intent;
             Activities.Add(activity);
+            Context.Created(activity);
             activity.OnCreate(null);
             if (activity == Top)
                 activity.OnResume();
@@ -134,6 +135,7 @@ namespace Android
             if (wasTop)
                 activity.OnPause();
             activity.OnDestroy();
+            Context.Destroyed(activity);
             if (wasTop && Top != null)
                 Top.OnResume();
         }

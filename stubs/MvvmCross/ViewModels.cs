@@ -145,11 +145,11 @@ namespace Cirrious.MvvmCross.ViewModels
         void Start();
     }
 
-    public class MvxAppStart<TViewModel> : MvxViewModel, IMvxAppStart where TViewModel : MvxViewModel
+    public class MvxAppStart<TViewModel> : IMvxAppStart where TViewModel : MvxViewModel
     {
         public void Start()
         {
-            ShowViewModel<TViewModel>();
+            Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(new MvxViewModelRequest(typeof(TViewModel), null));
         }
     }
 

@@ -283,6 +283,7 @@ namespace Torronex.Mobile.Tests
                 Assert.StartsWith("== HomeView", app.Do("tap EnterPin", "key 9", "key del", "back"));
                 Assert.StartsWith("== HomeView", app.Do("tap EnterPin", "key 9", "key del", "tap OK"));
                 Assert.StartsWith("== HomeView", app.Do("tap ShowSettings", "type PIN 1729", "tap Authenticate", "tap Save", "back"));
+                Assert.Equal("(no app running)", app.Do("back"));
             }
         }
     }

@@ -31,7 +31,7 @@ namespace Torronex.Mobile.Droid
 
         protected override MvxAndroidViewPresenter CreateViewPresenter()
         {
-            return new Presenter();
+            return new Presenter(this.ApplicationContext);
         }
 
         protected override void InitializeFirstChance()
