@@ -416,8 +416,7 @@ namespace Android.Hardware
 
     public enum CameraFacing
     {
-        Back,
-        Front,
+        Front = 1,
     }
 
     /// <summary>The phone's one camera faces front; a picture is the one the user gave, or a blank one.</summary>

@@ -35,7 +35,6 @@ namespace Android.Graphics
         public enum CompressFormat
         {
             Jpeg,
-            Png,
         }
 
         private readonly SKBitmap bitmap;
@@ -76,8 +75,7 @@ namespace Android.Graphics
 
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            var encoded = SKImage.FromBitmap(bitmap).Encode(format == CompressFormat.Png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, quality);
-            encoded.SaveTo(stream);
+            SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, quality).SaveTo(stream);
             return true;
         }
     }

@@ -24,7 +24,6 @@ namespace Android.Gms.Maps.Model
     public class MarkerOptions
     {
         internal LatLng Position;
-        internal string Title;
 
         public MarkerOptions SetPosition(LatLng position)
         {
@@ -34,7 +33,6 @@ namespace Android.Gms.Maps.Model
 
         public MarkerOptions SetTitle(string title)
         {
-            Title = title;
             return this;
         }
     }

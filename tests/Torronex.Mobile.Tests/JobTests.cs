@@ -202,12 +202,14 @@ namespace Torronex.Mobile.Tests
             {
                 app.Register();
                 Assert.DoesNotContain("Save", app.Do("tap ShowSettings", "type PIN 1111", "tap Authenticate"));
-                app.Do("type PIN 1729", "tap Authenticate", "check CatpureGPS off", "type Zoom 15", "check SignSignIn off", "type CameraRotation 90");
+                app.Do("type PIN 1729", "tap Authenticate", "check CatpureGPS off", "type Zoom 15", "check Kiosk on", "check SignSignIn off", "type CameraRotation 90");
                 Assert.StartsWith("== SuccessView", app.Do("tap Save"));
 
-                Assert.DoesNotContain("#inout", app.Restart());
-                var settings = app.Do("tap ShowSettings", "type PIN 1729", "tap Authenticate");
+                Assert.StartsWith("== EnterPinView", app.Restart());
+                var settings = app.Do("nfc 17290000000000", "type PIN 1729", "tap Authenticate");
                 Assert.Contains("[ ] \"Capture GPS\"", settings);
+                Assert.Contains("[x] \"Kiosk\"", settings);
+                Assert.Contains("[ ] \"Single sign-in\"", settings);
                 Assert.Contains("\"15\" {Text Zoom}", settings);
                 Assert.Contains("\"90\" {Text CameraRotation}", settings);
 
