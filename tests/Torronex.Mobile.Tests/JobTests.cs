@@ -159,8 +159,8 @@ namespace Torronex.Mobile.Tests
             using (var app = new AppOnPhone())
             {
                 app.Register();
-                app.Do("tap EnterPin", "gps 51.5 -0.25", "nfc 1234", "tap take", "wait 0.3");
-                Assert.Contains("map marker 51.5,-0.25", app.Phone.Log);
+                app.Do("tap EnterPin", "gps 51.5 -0.25", "nfc 1234", "tap take");
+                app.WaitUntil(() => app.Phone.Log.Contains("map marker 51.5,-0.25"), "marked the fix on the map");
 
                 var done = app.Do("tap Out");
                 Assert.StartsWith("== LogEventSuccessView", done);
