@@ -113,16 +113,14 @@ namespace Android
         {
             var top = Top;
             if (top != null)
-            {
                 top.OnPause();
-                if (top.GetType().GetCustomAttribute<ActivityAttribute>().NoHistory)
-                    top.Finish();
-            }
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             activity.Intent = intent;
             Activities.Add(activity);
             Context.Created(activity);
             activity.OnCreate(null);
+            if (top != null && top.GetType().GetCustomAttribute<ActivityAttribute>().NoHistory)
+                top.Finish();
             if (activity == Top)
                 activity.OnResume();
         }
