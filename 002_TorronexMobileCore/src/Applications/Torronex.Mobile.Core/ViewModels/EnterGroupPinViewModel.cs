@@ -350,14 +350,22 @@ namespace Torronex.Mobile.Core.ViewModels
 			NFC.OnReadTag -= NFC_OnReadTag;
 			NFC.Stop();
 
+			var failed = false;
 			foreach(var person in people)
 			{
 				if (!DataStore.Insert(new LogEvent() { EventCode = code, PersonId = person.Id, LogDateTime = DateTime.Now, Photo = "None", GPS = location.Latitude.ToString() + "," + location.Longitude.ToString() } ))
 				{
-					ShowViewModel<FailedViewModel>();
+					failed = true;
 				}
 			}
-			ShowViewModel<SuccessViewModel>();
+			if (failed)
+			{
+				ShowViewModel<FailedViewModel>();
+			}
+			else
+			{
+				ShowViewModel<SuccessViewModel>();
+			}
 		}
 		#endregion
 
