@@ -64,7 +64,10 @@ namespace Torronex.Mobile.Tests
                 app.Do("type Username boss", "type Password secret", "type Company acme", "tap Register");
                 Assert.DoesNotContain("(disabled)", app.Do("wait 0.3"));
 
-                app.Do("type SiteName Main", "type Password wrong", "tap Register");
+                app.Do("type SiteName Main", "type Company ac me", "tap Register");
+                app.WaitUntil(() => app.Phone.Screen().Contains("\"Invalid URI") && !app.Phone.Screen().Contains("(disabled)"), "let a registration that threw be tried again");
+
+                app.Do("type Company acme", "type Password wrong", "tap Register");
                 app.WaitFor("== FailedView");
                 Assert.Null(app.Data.Get<Setting>(s => s.Name == "DeviceId"));
             }

@@ -171,6 +171,7 @@ namespace Torronex.Mobile.Core.ViewModels
                                               catch (Exception ex)
                                               {
                                                   Status = ex.Message;
+                                                  this.InvokeOnMainThread(() => IsRunning = false);
                                               }
 
                                           }
