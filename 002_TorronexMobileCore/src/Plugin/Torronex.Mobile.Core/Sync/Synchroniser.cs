@@ -19,7 +19,6 @@ namespace Torronex.Mobile.Core.Sync
 
 		Task worker;
 		CancellationTokenSource cts;
-		bool exit = false;
 
 		readonly IRepository repo;
 
@@ -29,10 +28,10 @@ namespace Torronex.Mobile.Core.Sync
 
 		}
 
-		void DoWork()
+		void DoWork(CancellationToken token)
 		{
 			DateTime LastSync = DateTime.Now.AddSeconds(-29);
-			while (!exit)
+			while (!token.IsCancellationRequested)
 			{
 				try
 				{
@@ -46,7 +45,7 @@ namespace Torronex.Mobile.Core.Sync
 							Torronex.API.Interface.Instance.Initialize(apikey, url.Value);
 
 							// Step 1 Upload the latest logs
-							UploadLogs(device, url);
+							UploadLogs(device, url, token);
 
 							// Step 2 Download the latest people
 							DownloadPeople(device, url,false);
@@ -151,7 +150,7 @@ namespace Torronex.Mobile.Core.Sync
 			}
 		}
 
-		void UploadLogs(Setting deviceId, Setting Url)
+		void UploadLogs(Setting deviceId, Setting Url, CancellationToken token)
 		{
 			Uri uri = new Uri (Url.Value + "addlog?format=json");
 
@@ -167,7 +166,7 @@ namespace Torronex.Mobile.Core.Sync
 
 					foreach (var log in logs) 
 					{
-						if (!exit) 
+						if (!token.IsCancellationRequested) 
 						{
 
 							try 
@@ -219,13 +218,12 @@ namespace Torronex.Mobile.Core.Sync
 
 		public void Start ()
 		{
-			exit = false;
-
 			if (worker == null) 
 			{
 				cts = new CancellationTokenSource ();
+				var token = cts.Token;
 
-				worker = new Task (() => DoWork (), cts.Token);
+				worker = new Task (() => DoWork (token), token);
 
 				worker.Start ();
 			}
@@ -233,8 +231,6 @@ namespace Torronex.Mobile.Core.Sync
 
 		public void Stop ()
 		{
-			exit = true;
-
 			if (cts != null)
 				cts.Cancel ();
 
