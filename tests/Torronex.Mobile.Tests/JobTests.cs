@@ -259,6 +259,26 @@ namespace Torronex.Mobile.Tests
         }
 
         [Fact]
+        public void SyncKeepsAHiddenPersonUntilTheirLogsAreUploaded()
+        {
+            using (var app = new AppOnPhone())
+            {
+                app.Register();
+                app.Do("tap EnterPin");
+                for (var i = 0; i < 10; i++)
+                    app.Data.Insert(new LogEvent { PersonId = 1, EventCode = "IN", Photo = "None" });
+                app.Site.People(Ann, BobHidden);
+                app.Do("nfc 5678", "tap take", "tap In", "tap OK");
+
+                app.WaitFor("\"1\" {Text PendingLogs}");
+                app.Do("tap EnterPin", "back");
+                app.WaitFor("\"0\" {Text PendingLogs}");
+                app.WaitFor("\"1\" {Text Employees}");
+                Assert.Contains("\"EmployeeIdentifier\":\"5678\"", File.ReadAllText(app.Site.Logs(".json").Last()));
+            }
+        }
+
+        [Fact]
         public void AKioskStartsOnEnterPinWithSyncAndComesBackToItWithTheGps()
         {
             using (var app = new AppOnPhone())

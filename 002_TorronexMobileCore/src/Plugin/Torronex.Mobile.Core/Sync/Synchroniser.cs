@@ -101,7 +101,7 @@ namespace Torronex.Mobile.Core.Sync
                     else
                     {
                         var exist = repo.Get<Torronex.Mobile.Core.Model.Person>(person.Id);
-                        if (exist != null)
+                        if (exist != null && repo.Get<Torronex.Mobile.Core.Model.LogEvent>(l => l.PersonId == exist.Id && !l.OnServer) == null)
                         {
                             repo.Delete<Torronex.Mobile.Core.Model.Person>(exist.Id);
                         }
