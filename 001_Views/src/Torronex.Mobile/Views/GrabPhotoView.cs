@@ -29,6 +29,8 @@ namespace Torronex.Mobile.Droid.Views
 
 		private bool supportsFacedetaction = false;
 
+		private bool takingPicture = false;
+
 		protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
@@ -50,8 +52,9 @@ namespace Torronex.Mobile.Droid.Views
 
 		private void btn_Click(object sender, EventArgs e)
 		{
-			if (this.camera != null)
+			if (this.camera != null && !this.takingPicture)
 			{
+				this.takingPicture = true;
 				this.camera.TakePicture(null, null, this);
 			}
 		}
@@ -85,8 +88,9 @@ namespace Torronex.Mobile.Droid.Views
 
 		public override bool OnTouchEvent(MotionEvent e)
 		{
-			if (e.Action == MotionEventActions.Down && this.camera != null)
+			if (e.Action == MotionEventActions.Down && this.camera != null && !this.takingPicture)
 			{
+				this.takingPicture = true;
 				this.camera.TakePicture(null, null, this);
 			}
 
@@ -124,6 +128,7 @@ namespace Torronex.Mobile.Droid.Views
 				this.camera.SetPreviewDisplay(holder);
 				this.camera.SetDisplayOrientation(this.rotation);
 				this.camera.StartPreview();
+				this.takingPicture = false;
 			}
 		}
 
