@@ -62,6 +62,7 @@ namespace Android.App
         private readonly Window window = new Window();
 
         public Intent Intent { get; internal set; }
+        public bool IsDestroyed { get; internal set; }
         internal View Content { get; private set; }
 
         public Window Window

@@ -133,6 +133,7 @@ namespace Android
             if (wasTop)
                 activity.OnPause();
             activity.OnDestroy();
+            activity.IsDestroyed = true;
             Context.Destroyed(activity);
             if (wasTop && Top != null)
                 Top.OnResume();

@@ -16,12 +16,6 @@ namespace Torronex.Mobile.Tests
         private readonly bool camera;
         private readonly bool fingerprint;
 
-        static AppOnPhone()
-        {
-            // The map's wait for a fix goes on after its screen is left, as on the phone: give background work threads enough
-            System.Threading.ThreadPool.SetMinThreads(32, 32);
-        }
-
         public AppOnPhone(bool camera = true, bool fingerprint = false)
         {
             this.camera = camera;

@@ -172,6 +172,10 @@ namespace Torronex.Mobile.Tests
                 var log = app.All<LogEvent>().Single();
                 Assert.Equal("OUT 1 51.5,-0.25 False", log.EventCode + " " + log.PersonId + " " + log.GPS + " " + log.OnServer);
                 Assert.Contains("\"1\" {Text PendingLogs}", app.Do("tap OK"));
+
+                // A map left before its fix waits no more for it
+                app.Do("tap EnterPin", "nfc 1234", "tap take", "back", "wait 0.3", "tap EnterPin", "gps 1.5 2.5", "wait 0.3");
+                Assert.DoesNotContain("map marker 1.5,2.5", app.Phone.Log);
             }
         }
 

@@ -79,7 +79,7 @@ namespace Torronex.Mobile.Droid.Views
 		private void GetLocation()
 		{
 			var done = false;
-			while (!done)
+			while (!done && !this.IsDestroyed)
 			{
 				this.RunOnUiThread(
 					() =>
@@ -105,7 +105,7 @@ namespace Torronex.Mobile.Droid.Views
 		private void GetLocation2()
 		{
 			var done = false;
-			while (!done)
+			while (!done && !this.IsDestroyed)
 			{
 				this.RunOnUiThread(
 					() =>
@@ -164,6 +164,12 @@ namespace Torronex.Mobile.Droid.Views
 		public override void OnBackPressed()
 		{
 			((BaseViewModel)this.ViewModel).Home();
+		}
+
+		protected override void OnDestroy()
+		{
+			this.service.OnComplete -= this.service_OnComplete;
+			base.OnDestroy();
 		}
 	}
 }
