@@ -100,7 +100,7 @@ namespace Torronex.Mobile.Core
 
             var synchroniser = new Synchroniser(repo);
             
-            Mvx.RegisterSingleton<ISynchcroniser>(synchroniser);
+            Mvx.RegisterSingleton<ISynchroniser>(synchroniser);
 
             var check = repo.Get<Setting>(x => x.Name == "DeviceId");
             

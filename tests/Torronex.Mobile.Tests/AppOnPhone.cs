@@ -84,7 +84,7 @@ namespace Torronex.Mobile.Tests
 
         public void Dispose()
         {
-            ISynchcroniser synchroniser;
+            ISynchroniser synchroniser;
             if (Mvx.TryResolve(out synchroniser))
                 synchroniser.Stop();
             Data.Close();

@@ -12,7 +12,7 @@ using Torronex.API;
 
 namespace Torronex.Mobile.Core.Sync
 {
-	public class Synchroniser : ISynchcroniser
+	public class Synchroniser : ISynchroniser
 	{
 		public const string apikey = "1234";
 
@@ -214,7 +214,7 @@ namespace Torronex.Mobile.Core.Sync
 
 		}
 
-		#region ISynchcroniser implementation
+		#region ISynchroniser implementation
 
 		public void Start ()
 		{
@@ -244,7 +244,7 @@ namespace Torronex.Mobile.Core.Sync
 
 		#endregion
 
-		#region ISynchcroniser implementation
+		#region ISynchroniser implementation
 
 		public event UpdateEvent OnUpdate;
 

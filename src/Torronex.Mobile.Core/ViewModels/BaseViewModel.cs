@@ -42,7 +42,7 @@ namespace Torronex.Mobile.Core.ViewModels
 
 		internal ISettings Settings { get { return Mvx.Resolve<ISettings> (); } }
 
-		internal ISynchcroniser Synchcroniser { get { return Mvx.Resolve<ISynchcroniser> (); } }
+		internal ISynchroniser Synchroniser { get { return Mvx.Resolve<ISynchroniser> (); } }
 
 
 

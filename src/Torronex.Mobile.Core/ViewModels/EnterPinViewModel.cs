@@ -26,7 +26,7 @@ namespace Torronex.Mobile.Core.ViewModels
 			if (Kiosk)
 			{
 				// Start the database synch process
-				Synchcroniser.Start();
+				Synchroniser.Start();
 			}
 		}
 
@@ -239,7 +239,7 @@ namespace Torronex.Mobile.Core.ViewModels
 		{
 			if (Kiosk)
 			{
-				Synchcroniser.Stop();
+				Synchroniser.Stop();
 			}
 			NFC.OnReadTag -= NFC_OnReadTag;
 			if (Pin == "17290000000000")

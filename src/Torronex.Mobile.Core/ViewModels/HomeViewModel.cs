@@ -13,7 +13,7 @@ namespace Torronex.Mobile.Core.ViewModels
 {
     public class HomeViewModel : BaseViewModel
     {
-        private ISynchcroniser syncService = null;
+        private ISynchroniser syncService = null;
         #region Constructor
 
         public HomeViewModel()
@@ -24,7 +24,7 @@ namespace Torronex.Mobile.Core.ViewModels
             // Only create the Background process once.
             if(syncService == null)
             {
-                syncService = Mvx.Resolve<ISynchcroniser>();
+                syncService = Mvx.Resolve<ISynchroniser>();
                 syncService.OnUpdate += syncService_OnUpdate;
             }
 

@@ -7,7 +7,7 @@ namespace Torronex.Mobile.Core.Sync
 
     public delegate void UpdateEvent();
 
-    public interface ISynchcroniser
+    public interface ISynchroniser
     {
         void Start();
         void Stop();
