@@ -140,13 +140,13 @@ namespace BradaLix.API.Mobile.SQLite
             if (!(context is SqliteContext))
                 throw new InvalidCastException("The context is not of the correct type");
 
-            var varContext = (SqliteContext)context;
+            var sqliteContext = (SqliteContext)context;
 
-            if (varContext != null && varContext.connection != null)
+            if (sqliteContext != null && sqliteContext.connection != null)
             {
                 try
                 {
-                    return varContext.connection.Table<T>().AsQueryable<T>();
+                    return sqliteContext.connection.Table<T>().AsQueryable<T>();
                 }
                 catch (System.InvalidOperationException ex)
                 {

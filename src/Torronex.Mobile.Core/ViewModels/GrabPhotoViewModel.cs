@@ -9,12 +9,12 @@ namespace Torronex.Mobile.Core.ViewModels
 	{
 		#region Methods
 
-		int Id;
+		int personId;
 
 		public void Init(string PersonId)
 		{
 			// Grab the person Id
-			this.Id = Convert.ToInt32(PersonId);
+			this.personId = Convert.ToInt32(PersonId);
 			if (ImageService.PhotosSupported  && ImageService.IsCameraAvailable)
 			{
 				ImageService.OnTookPhoto += ImageService_OnTookPhoto;
@@ -22,14 +22,14 @@ namespace Torronex.Mobile.Core.ViewModels
 			}
 			else
 			{
-				this.NavitageToNext("None");
+				this.NavigateToNext("None");
 			}
 		}
 
 		void ImageService_OnTookPhoto(string path)
 		{
 			ImageService.OnTookPhoto -= ImageService_OnTookPhoto;
-			this.NavitageToNext(path);
+			this.NavigateToNext(path);
 		}
 
 		void DoGrabPhoto()
@@ -37,11 +37,11 @@ namespace Torronex.Mobile.Core.ViewModels
 			ImageService.TakePhoto();
 		}
 
-		private void NavitageToNext(string State)
+		private void NavigateToNext(string photo)
 		{
 			Dictionary<string, string> parameters = new Dictionary<string, string>();
-			parameters.Add("PersonId", Id.ToString());
-			parameters.Add("Photo", State);
+			parameters.Add("PersonId", personId.ToString());
+			parameters.Add("Photo", photo);
 			this.ShowViewModel<InOutViewModel>(parameters);
 		}
 

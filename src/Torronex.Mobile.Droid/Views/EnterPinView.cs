@@ -72,7 +72,7 @@ namespace Torronex.Mobile.Droid.Views
 			keypad.Click += this.keypad_Click;
 
 			Button torchButton = customOverlay.FindViewById<Button>(Resource.Id.torch);
-			torchButton.Click += this.Button_Click;
+			torchButton.Click += this.torch_Click;
 
 			//now set this custom view as the overlay
 			this.scanner.CustomOverlay = customOverlay;
@@ -87,7 +87,7 @@ namespace Torronex.Mobile.Droid.Views
 			}
 		}
 
-		private void Button_Click(object s, EventArgs arg)
+		private void torch_Click(object s, EventArgs arg)
 		{
 			this.scanner.ToggleTorch();
 		}

@@ -27,7 +27,7 @@ namespace Torronex.Mobile.Droid.Views
 
 		private int rotation;
 
-		private bool supportsFacedetaction = false;
+		private bool supportsFaceDetection = false;
 
 		private bool takingPicture = false;
 
@@ -47,10 +47,10 @@ namespace Torronex.Mobile.Droid.Views
 			this.surface.Holder.AddCallback(this);
 
 			Button take = this.FindViewById<Button>(Resource.Id.take);
-			take.Click += this.btn_Click;
+			take.Click += this.take_Click;
 		}
 
-		private void btn_Click(object sender, EventArgs e)
+		private void take_Click(object sender, EventArgs e)
 		{
 			if (this.camera != null && !this.takingPicture)
 			{

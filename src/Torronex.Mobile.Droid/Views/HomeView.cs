@@ -21,14 +21,14 @@ namespace Torronex.Mobile.Droid.Views
 			this.SetContentView(Resource.Layout.Home);
 			this.Window.SetFeatureInt(WindowFeatures.CustomTitle, Resource.Layout.CustomTitle);
 
-			bool num = ((HomeViewModel)this.ViewModel).Kiosk;
+			bool kiosk = ((HomeViewModel)this.ViewModel).Kiosk;
 			LinearLayout menuPanel = this.FindViewById<LinearLayout>(Resource.Id.menuPanel);
-			menuPanel.Visibility = num ? ViewStates.Gone : ViewStates.Visible;
+			menuPanel.Visibility = kiosk ? ViewStates.Gone : ViewStates.Visible;
 
 			if (!((HomeViewModel)this.ViewModel).SingleSignIn)
 			{
-				Button section = this.FindViewById<Button>(Resource.Id.inout);
-				section.Visibility = ViewStates.Gone;
+				Button inOut = this.FindViewById<Button>(Resource.Id.inout);
+				inOut.Visibility = ViewStates.Gone;
 
 				Button newPin = this.FindViewById<Button>(Resource.Id.newpin);
 				float density = Resources.DisplayMetrics.Density;
