@@ -8,7 +8,7 @@ namespace Torronex.Mobile.Core.Services
 
         private static Location Zero
         {
-            get { { return new Location(); } }
+            get { return new Location(); }
         }
     }
 }

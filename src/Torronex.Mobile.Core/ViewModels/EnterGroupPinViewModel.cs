@@ -141,7 +141,7 @@ namespace Torronex.Mobile.Core.ViewModels
 					}
 
 					// Delay for a bit
-					await Task.Run(async () => { await Task.Delay(3000); return 0; });
+					await Task.Delay(3000);
 					
 					// Clear the Message
 					if (this.OnClear != null)

@@ -35,9 +35,7 @@ namespace Torronex.Mobile.Droid.Views
 		{
 			base.OnCreate(bundle);
 
-			var imgservice = Mvx.Resolve<IImageService>();
-
-			this.service = (ImageService)imgservice;
+			this.service = (ImageService)Mvx.Resolve<IImageService>();
 
 			this.rotation = ((GrabPhotoViewModel)this.ViewModel).Rotation;
 

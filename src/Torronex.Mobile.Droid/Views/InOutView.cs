@@ -44,9 +44,7 @@ namespace Torronex.Mobile.Droid.Views
 			this.SetContentView(Resource.Layout.InOut);
 			this.Window.SetFeatureInt(WindowFeatures.CustomTitle, Resource.Layout.CustomTitle);
 
-			var gpsservice = Mvx.Resolve<IGPSService>();
-
-			this.service = (GPSService)gpsservice;
+			this.service = (GPSService)Mvx.Resolve<IGPSService>();
 			this.service.OnComplete += this.service_OnComplete;
 
 			this.InitMapFragment();
