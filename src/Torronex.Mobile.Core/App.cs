@@ -69,13 +69,13 @@ namespace Torronex.Mobile.Core
 
             if (repo.Get<Setting>(x => x.Name == "Kiosk") == null)
             {
-                var settingZoom = new Model.Setting
+                var settingKiosk = new Model.Setting
                 {
                     Name = "Kiosk",
                     Value = false.ToString(),
                 };
 
-                repo.Insert<Setting>(settingZoom);
+                repo.Insert<Setting>(settingKiosk);
             }
 
             if (repo.Get<Setting>(x=>x.Name == "CameraRotation") == null)
@@ -114,7 +114,7 @@ namespace Torronex.Mobile.Core
 
                 if (url != null && !string.IsNullOrEmpty(url.Value))
                 {
-                    Instance.Initialize("1234", url.Value);
+                    Instance.Initialize(Synchroniser.apikey, url.Value);
                 }
                 var kiosk = repo.Get<Setting>(x => x.Name == "Kiosk");
 

@@ -116,7 +116,7 @@ namespace Torronex.Mobile.Core.ViewModels
                                               try
                                               {
                                                   var url = string.Empty;
-                                                  API.Interface.Instance.Initialize("1234", string.Format("https://{0}.timeclock.example/api",Company));
+                                                  API.Interface.Instance.Initialize(Sync.Synchroniser.apikey, string.Format("https://{0}.timeclock.example/api",Company));
                                                   // Call API to register
                                                   string deviceId = API.Interface.Instance.Register(Username,
                                                                                                     Password,
@@ -144,7 +144,7 @@ namespace Torronex.Mobile.Core.ViewModels
 
                                                       Status = "Registered";
 
-                                                      API.Interface.Instance.Initialize("1234", url);
+                                                      API.Interface.Instance.Initialize(Sync.Synchroniser.apikey, url);
 
                                                       Status = "Downloading";
                                                       // download Site Employee Data
