@@ -69,7 +69,7 @@ namespace Torronex.Mobile.Droid.Views
 			}
 			else
 			{
-				Task.Factory.StartNew(this.GetLocation2);
+				Task.Factory.StartNew(this.WaitForMap);
 			}
 			this.service.OnComplete -= this.service_OnComplete;
 		}
@@ -100,7 +100,7 @@ namespace Torronex.Mobile.Droid.Views
 			}
 		}
 
-		private void GetLocation2()
+		private void WaitForMap()
 		{
 			var done = false;
 			while (!done && !this.IsDestroyed)
