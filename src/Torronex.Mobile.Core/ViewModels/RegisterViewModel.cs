@@ -148,8 +148,8 @@ namespace Torronex.Mobile.Core.ViewModels
 
                                                       Status = "Downloading";
                                                       // download Site Employee Data
-                                                      var syn = new Synchroniser(this.DataStore);
-                                                      syn.DownloadPeople(deviceIdSetting, urlSetting, true);
+                                                      var synchroniser = new Synchroniser(this.DataStore);
+                                                      synchroniser.DownloadPeople(deviceIdSetting, urlSetting, true);
 
                                                       Status = "Complete";
                                                       this.InvokeOnMainThread(() =>
