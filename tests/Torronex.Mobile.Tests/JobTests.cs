@@ -114,6 +114,10 @@ namespace Torronex.Mobile.Tests
                 Assert.StartsWith("== GrabPhotoView", app.Do("tap EnterPin", "nfc 1234"));
                 Assert.StartsWith("== EnterPinView (scanning)", app.Do("back", "tap EnterPin", "tap scan"));
                 Assert.StartsWith("== GrabPhotoView", app.Do("barcode 5678"));
+
+                // A screen left by Back reads no later tag
+                app.Do("back", "tap EnterPin", "back", "tap EnterPin", "nfc 1234");
+                Assert.Single(app.Phone.Activities.OfType<Droid.Views.GrabPhotoView>());
             }
         }
 
@@ -128,6 +132,10 @@ namespace Torronex.Mobile.Tests
                 Assert.Contains("\"Ann\"", biometric);
                 Assert.StartsWith("== GrabPhotoView", app.Do("finger ok"));
                 Assert.StartsWith("== FailedView", app.Do("back", "tap EnterPin", "nfc 5678", "finger fail"));
+
+                // A check left by Back takes no later finger
+                app.Do("back", "tap EnterPin", "nfc 1234", "back", "tap EnterPin", "nfc 1234", "finger ok");
+                Assert.Single(app.Phone.Activities.OfType<Droid.Views.GrabPhotoView>());
             }
         }
 
@@ -199,6 +207,11 @@ namespace Torronex.Mobile.Tests
 
                 Assert.StartsWith("== SuccessView", app.Do("tap Go"));
                 Assert.Equal(new[] { "1 IN 10.5,20.25", "2 IN 10.5,20.25" }, app.All<LogEvent>().Select(l => l.PersonId + " " + l.EventCode + " " + l.GPS));
+
+                // A group left by Back adds no one from the next Enter PIN screen
+                var sounds = app.Phone.Log.Count(l => l.StartsWith("sound"));
+                app.Do("tap OK", "tap GroupSignIn", "gps 1 2", "tap In", "back", "tap EnterPin", "nfc 1234");
+                Assert.Equal(sounds, app.Phone.Log.Count(l => l.StartsWith("sound")));
             }
         }
 

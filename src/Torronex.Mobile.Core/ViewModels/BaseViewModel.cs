@@ -58,7 +58,7 @@ namespace Torronex.Mobile.Core.ViewModels
 			}
 		}
 
-		public void Home()
+		public virtual void Home()
 		{
 
 			var setting = DataStore.Get<Setting> (x => x.Name == "Kiosk");

@@ -33,6 +33,12 @@ namespace Torronex.Mobile.Core.ViewModels
 			DoFinished(result);
 		}
 
+		public override void Home()
+		{
+			Biometrics.OnCompleted -= Biometrics_OnCompleted;
+			base.Home();
+		}
+
 		void DoFinished(bool verified)
 		{
 			if (Person != null) 

@@ -43,6 +43,14 @@ namespace Torronex.Mobile.Core.ViewModels
 			SetPin(tag);
 		}
 
+		public override void Home()
+		{
+			// Stop listening to NFC
+			NFC.OnReadTag -= NFC_OnReadTag;
+			NFC.Stop();
+			base.Home();
+		}
+
 		#endregion
 		#region Properties on ViewModel
 

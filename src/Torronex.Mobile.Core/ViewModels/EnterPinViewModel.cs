@@ -39,6 +39,14 @@ namespace Torronex.Mobile.Core.ViewModels
 			
 		}
 
+		public override void Home()
+		{
+			// Stop listening to NFC.
+			NFC.OnReadTag -= NFC_OnReadTag;
+			NFC.Stop();
+			base.Home();
+		}
+
 		#endregion
 		#region Properties on ViewModel
 

@@ -32,6 +32,12 @@ namespace Torronex.Mobile.Core.ViewModels
 			this.NavigateToNext(path);
 		}
 
+		public override void Home()
+		{
+			ImageService.OnTookPhoto -= ImageService_OnTookPhoto;
+			base.Home();
+		}
+
 		void DoGrabPhoto()
 		{
 			ImageService.TakePhoto();

@@ -54,6 +54,13 @@ namespace Torronex.Mobile.Core.ViewModels
             this.RaisePropertyChanged(() => CurrentPosition);
         }
 
+        public override void Home()
+        {
+            // clean up
+            GPSService.OnComplete -= GPSService_OnComplete;
+            base.Home();
+        }
+
         public Person Person { get; private set; }
         public string Photo { get; private set; }
 
