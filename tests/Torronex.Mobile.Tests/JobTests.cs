@@ -272,6 +272,16 @@ namespace Torronex.Mobile.Tests
                 Assert.Equal(new[] { "Anne 4321", "Cy 9999" }, app.All<Person>().Select(p => p.Name + " " + p.Pin));
                 var anne = app.Data.Get<Person>(1);
                 Assert.Equal(File.ReadAllBytes(Path.Combine(app.Site.Data, "photos", "bob.png")), File.ReadAllBytes(Path.Combine(app.Site.Folder, "phone", anne.PhotoPath)));
+
+                // Saved photos are kept, and ten the server has not got hold back no one else's
+                var saved = app.All<Person>().Select(p => p.PhotoPath).ToList();
+                app.Site.People(Enumerable.Range(10, 10).Select(i => "{\"Id\": \"" + i + "\", \"Name\": \"P\", \"PIN\": \"" + i + "\", \"Photo\": \"none.png\", \"Status\": \"Visible\"}")
+                    .Concat(new[] { Ann, Cy, "{\"Id\": \"20\", \"Name\": \"Dee\", \"PIN\": \"2020\", \"Photo\": \"ann.png\", \"Status\": \"Visible\"}" }).ToArray());
+                app.Do("tap EnterPin", "back");
+                app.WaitFor("\"13\" {Text Employees}");
+                app.Do("tap EnterPin", "back");
+                app.WaitUntil(() => app.Data.Get<Person>(20).PhotoPath != string.Empty, "fetched the photo behind ten missing");
+                Assert.Equal(saved, app.All<Person>().Where(p => p.Id < 10).Select(p => p.PhotoPath));
             }
         }
 

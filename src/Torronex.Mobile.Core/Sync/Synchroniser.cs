@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
@@ -19,6 +20,9 @@ namespace Torronex.Mobile.Core.Sync
 
 		Task worker;
 		CancellationTokenSource cts;
+
+		// images the server could not give, not asked for again
+		readonly List<string> missingImages = new List<string>();
 
 		readonly IRepository repo;
 
@@ -91,6 +95,11 @@ namespace Torronex.Mobile.Core.Sync
                         var exist = repo.Get<Torronex.Mobile.Core.Model.Person>(person.Id);
                         if (exist != null)
                         {
+                            // keep the saved photo while the person's image is the same
+                            if (x.ImageData == null && exist.ImageId == person.ImageId)
+                            {
+                                person.PhotoPath = exist.PhotoPath;
+                            }
                             repo.Update(person);
                         }
                         else
@@ -123,7 +132,7 @@ namespace Torronex.Mobile.Core.Sync
 			{
 				using (var db = repo.CreateContext ())
 				{
-					var photos = repo.Query<Model.Person> (db).Where(x=>!string.IsNullOrEmpty(x.ImageId) && string.IsNullOrEmpty(x.PhotoPath)).Take(10);
+					var photos = repo.Query<Model.Person> (db).Where(x=>!string.IsNullOrEmpty(x.ImageId) && string.IsNullOrEmpty(x.PhotoPath) && !missingImages.Contains(x.ImageId)).Take(10);
 
 					foreach (var item in photos)
 					{
@@ -139,6 +148,10 @@ namespace Torronex.Mobile.Core.Sync
 
 								this.repo.Update<Torronex.Mobile.Core.Model.Person>(item);
 
+							}
+							else
+							{
+								missingImages.Add(item.ImageId);
 							}
 						}
 					}
