@@ -40,6 +40,12 @@ namespace Cirrious.CrossCore
             resolved = registry.TryGetValue(typeof(T), out creator) ? (T)creator() : default(T);
             return creator != null;
         }
+
+        /// <summary>MvvmCross's trace at error level, which the phone keeps in its log: here, standard error.</summary>
+        public static void Error(string format, params object[] args)
+        {
+            Console.Error.WriteLine(format, args);
+        }
     }
 }
 

@@ -67,7 +67,10 @@ namespace Torronex.Mobile.Core.Sync
 				}
 				catch (Exception ex)
 				{
+					Mvx.Error("Sync failed: {0}", ex.Message);
+					LastSync = DateTime.Now;
 				}
+				token.WaitHandle.WaitOne(100);
 			}
 		}
 
@@ -159,7 +162,7 @@ namespace Torronex.Mobile.Core.Sync
 			}
 			catch (Exception ex)
 			{
-
+				Mvx.Error("Photos not downloaded: {0}", ex.Message);
 			}
 		}
 
@@ -217,7 +220,7 @@ namespace Torronex.Mobile.Core.Sync
 
 							} 
 							catch (Exception ex) {
-
+								Mvx.Error("Log {0} not uploaded: {1}", log.Id, ex.Message);
 							}
 						}
 					}
