@@ -231,7 +231,7 @@ namespace BradaLix.API.Mobile.SQLite
                         }
 
                         
-                        return true;
+                        return delList.Count == 0 || result;
                     }
                 }
                 catch (System.InvalidOperationException ex)
