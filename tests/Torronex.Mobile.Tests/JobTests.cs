@@ -63,6 +63,9 @@ namespace Torronex.Mobile.Tests
             {
                 app.Do("type Username boss", "type Password secret", "type Company acme", "tap Register");
                 Assert.DoesNotContain("(disabled)", app.Do("wait 0.3"));
+                var withoutCompany = app.Do("type SiteName Main", "type Company", "tap Register");
+                Assert.DoesNotContain("(disabled)", withoutCompany);
+                Assert.Contains("\"\" {Text Status}", withoutCompany);
 
                 app.Do("type SiteName Main", "type Company ac me", "tap Register");
                 app.WaitUntil(() => app.Phone.Screen().Contains("\"Invalid URI") && !app.Phone.Screen().Contains("(disabled)"), "let a registration that threw be tried again");

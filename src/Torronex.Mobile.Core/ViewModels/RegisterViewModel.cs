@@ -104,7 +104,8 @@ namespace Torronex.Mobile.Core.ViewModels
         {
             if (!string.IsNullOrEmpty(Username) &&
                 !string.IsNullOrEmpty(Password) &&
-                !string.IsNullOrEmpty(SiteName))
+                !string.IsNullOrEmpty(SiteName) &&
+                !string.IsNullOrEmpty(Company))
             {
                 IsRunning = true;
                 Result = false;
