@@ -198,6 +198,8 @@ namespace Torronex.Mobile.Tests
                 app.Register();
                 Assert.Contains("{Click In} (disabled)", app.Do("tap GroupSignIn"));
                 Assert.DoesNotContain("(disabled)", app.Do("gps 10.5 20.25"));
+                app.Do("wait 0.3");
+                Assert.Single(app.Phone.Log, "map marker 10.5,20.25");
 
                 app.Do("tap In", "tap 1", "tap 2", "tap 3", "tap 4", "tap Add", "nfc 5678", "nfc 5678", "tap scan", "barcode 9999");
                 Assert.Equal(new[]

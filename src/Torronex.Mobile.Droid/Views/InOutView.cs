@@ -82,8 +82,10 @@ namespace Torronex.Mobile.Droid.Views
 				this.RunOnUiThread(
 					() =>
 						{
+							// done once the fix is on the map, here or in service_OnComplete
+							done = this.location != null;
 							this._map = this._mapFragment.Map;
-							if (this._map != null && this.service.HasLocation)
+							if (!done && this._map != null && this.service.HasLocation)
 							{
 								var loc = this.service.Stop();
 								this.location = new LatLng(loc.Latitude, loc.Longitude);
