@@ -191,7 +191,7 @@ namespace Torronex.Mobile.Droid.Views
 					return true;
 				case Keycode.Num1:
 					vm.PressOne.Execute(null);
-					break;
+					return true;
 				case Keycode.Num2:
 					vm.PressTwo.Execute(null);
 					return true;
