@@ -563,5 +563,10 @@ namespace Android.Media
             Phone.Current.Print("sound " + sounds[soundID - 1]);
             return soundID;
         }
+
+        public void Release()
+        {
+            sounds.Clear();
+        }
     }
 }

@@ -101,6 +101,12 @@ namespace Torronex.Mobile.Droid.Views
 			this.nfc.Init();
 		}
 
+		protected override void OnDestroy()
+		{
+			this.soundPool.Release();
+			base.OnDestroy();
+		}
+
 		private async void scan_Click(object sender, EventArgs e)
 		{
 			this.scannerLayout.Visibility = ViewStates.Visible;
