@@ -78,5 +78,10 @@ namespace Android.Graphics
             SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, quality).SaveTo(stream);
             return true;
         }
+
+        public void Recycle()
+        {
+            bitmap.Dispose();
+        }
     }
 }

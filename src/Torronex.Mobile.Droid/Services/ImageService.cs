@@ -56,6 +56,8 @@ namespace Torronex.Mobile.Services
             var turned = Bitmap.CreateBitmap(picture, 0, 0, picture.Width, picture.Height, matrix, true);
 
             var name = this.SavePhoto(Compress(turned));
+            picture.Recycle();
+            turned.Recycle();
             if (this.OnTookPhoto != null)
             {
                 this.OnTookPhoto(name);
